@@ -81,7 +81,7 @@ public class GameController {
 
 		int afterStepCount = currentSave.record.mergedStepCount;
 
-		if(beforeStepCount != afterStepCount){
+		if(beforeStepCount != afterStepCount && onStepUpdate != null){
 			onStepUpdate(afterStepCount);
 		}
 	}

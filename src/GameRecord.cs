@@ -68,7 +68,7 @@ public class GameRecord{
 		}
 	}
 
-	static Point2 SimulateNextPosition(Step step){
+	public static Point2 SimulateNextPosition(Step step){
 		switch(step.dir){
 		case Direction.Up:
 			{

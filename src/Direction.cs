@@ -1,0 +1,7 @@
+//The number of each direction is stored in saved records
+public enum Direction{
+	Up,
+	Down,
+	Left,
+	Right
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ShareBoard:MonoBehaviour{
+	public void Show(){
+		gameObject.SetActive(true);
+	}
+}

@@ -1,0 +1,4 @@
+public class UISceneManager{
+	//set by the UIScene when it wakes
+	public static UIScene current;
+}
