@@ -116,6 +116,10 @@ public static class Program {
 		string[] args = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		int n;
 		Direction dir;
+		if (action == "name" && arg != "") {
+			GameController.userName = arg;
+			return true;
+		}
 		switch (action + "/" + args.Length) {
 		case "open/1":
 			if (!int.TryParse(args[0], out n)) {
@@ -135,11 +139,6 @@ public static class Program {
 				return false;
 			}
 			GameController.AddStep(new Point2(x, y), dir);
-			return true;
-		case "name/1":
-		case "name/2":
-		case "name/3":
-			GameController.userName = arg;
 			return true;
 		case "music/1":
 		case "sound/1":
