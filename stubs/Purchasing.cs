@@ -6,9 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing {
 	public enum ProductType {
-		Consumable,
-		NonConsumable,
-		Subscription
+		NonConsumable
 	}
 
 	public enum InitializationFailureReason {
@@ -20,8 +18,7 @@ namespace UnityEngine.Purchasing {
 	}
 
 	public enum PurchaseProcessingResult {
-		Complete,
-		Pending
+		Complete
 	}
 
 	public interface IStoreListener {

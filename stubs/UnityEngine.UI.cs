@@ -65,7 +65,6 @@ namespace UnityEngine.UI {
 
 	public class ScrollRect : MonoBehaviour {
 		public enum MovementType {
-			Unrestricted,
 			Elastic,
 			Clamped
 		}
@@ -134,7 +133,6 @@ namespace UnityEngine.UI {
 	public class ContentSizeFitter : MonoBehaviour {
 		public enum FitMode {
 			Unconstrained,
-			MinSize,
 			PreferredSize
 		}
 
