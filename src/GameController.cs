@@ -203,8 +203,7 @@ public class GameController {
 		get{
 			GameRecord.Step step = TutorialData.steps[tutorialStep];
 
-			Character chara = CharacterManager.FindByPosition(step.from);
-			return chara;
+			return CharacterManager.FindByPosition(step.from);
 		}
 	}
 	public static Direction currentTutorialDir{

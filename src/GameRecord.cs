@@ -162,8 +162,7 @@ public class GameRecord{
 			step.from.y = int.Parse (inputInArray [1]);
 
 
-			Direction dir = (Direction)int.Parse (inputInArray [2]);
-			step.dir = dir;
+			step.dir = (Direction)int.Parse (inputInArray [2]);
 
 			_steps.Add (step);
 		}

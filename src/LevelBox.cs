@@ -155,7 +155,6 @@ public class LevelBox:MonoBehaviour{
 		} 
 
 		int firstLevel = _levels[0].level; 
-		int lastLevel = _levels[_levels.Count-1].level;
 		float _height = scroll.content.rect.height; 
 		float itemHeight = _height/_levels.Count;
 

@@ -48,8 +48,7 @@ public class MapSaveManager{
 		if(File.Exists(path)){
 			string fileText = File.ReadAllText(path);
 			try{
-				MapSave save = MapSave.DecodeFromJson(fileText,asLevelIndex);
-				return save;
+				return MapSave.DecodeFromJson(fileText,asLevelIndex);
 
 			}catch(Exception e){
 				Debug.LogException(e);

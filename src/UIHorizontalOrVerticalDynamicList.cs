@@ -681,7 +681,7 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
                 int renderIndex = i2 - _renderDataStartIndex;
 
                 var index = RecycleItem(renderIndex);
-                RectTransform item = RequestItem(i2, renderIndex, index);
+                RequestItem(i2, renderIndex, index);
                 i2++;
             }
         }
@@ -723,7 +723,7 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
             // ends up before the ones already there.
             for (int i = Mathf.Min(_renderDataStartIndex - 1, renderEndIndex); renderStartIndex <= i; i--)
             {
-                RectTransform item = RequestItem(i, 0, 0);
+                RequestItem(i, 0, 0);
             }
             _renderDataStartIndex = renderStartIndex;
         }
@@ -733,7 +733,7 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
             // Appends at the end of the container so item order follows data order.
             for (int i = Mathf.Max(_renderDataEndIndex + 1, renderStartIndex); renderEndIndex >= i; i++)
             {
-                RectTransform item = RequestItem(i, _renderTransforms.Count, _itemContainer.childCount);
+                RequestItem(i, _renderTransforms.Count, _itemContainer.childCount);
             }
             _renderDataEndIndex = renderEndIndex;
         }

@@ -35,8 +35,7 @@ public class UIVerticalDynamicListView : UIHorizontalOrVerticalDynamicList
     {
         get
         {
-            float p = scrollRect.verticalNormalizedPosition;
-            return 1 - p;
+            return 1 - scrollRect.verticalNormalizedPosition;
         }
         set
         {
