@@ -20,7 +20,7 @@ public class GamEndView:MonoBehaviour{
 		});
 	}
 
-	System.Collections.IEnumerator ShowAd(){
+	IEnumerator ShowAd(){
 		yield return new WaitForSeconds (0.5f);
 		ADController.TryShowInterestitial ();
 	}

@@ -63,7 +63,7 @@ public class LevelBox:MonoBehaviour{
 		yield return new WaitForEndOfFrame ();
 		float afterHeight = scroll.content.rect.height;
 
-		scroll.content.pivot = new Vector2(0,( beforePivot *1/afterHeight));
+		scroll.content.pivot = new Vector2(0,beforePivot/afterHeight);
 
 		scroll.GetComponent<PullRequestList> ().Deactive ();
 
@@ -92,7 +92,7 @@ public class LevelBox:MonoBehaviour{
 		float afterHeight = scroll.content.rect.height;
 
 
-		scroll.content.pivot = new Vector2(0,((afterHeight - beforeHeight + beforePivot)*1/afterHeight));
+		scroll.content.pivot = new Vector2(0,(afterHeight - beforeHeight + beforePivot)/afterHeight);
 		scroll.GetComponent<PullRequestList> ().Deactive ();
 	}
 

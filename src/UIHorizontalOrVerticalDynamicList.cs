@@ -351,7 +351,7 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
         {
             _overrideItemSize.Add(dataIndex, size);
         }
-        else if ((_overrideItemSize[dataIndex] != size))
+        else if (_overrideItemSize[dataIndex] != size)
         {
             _overrideItemSize[dataIndex] = size;
         }
