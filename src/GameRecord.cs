@@ -133,14 +133,14 @@ public class GameRecord{
 		return builder.ToString();
 	}
 
-	public void Decode(string textAsset){
+	public void Decode(string text){
 		_steps.Clear ();
 
-		textAsset = textAsset.Trim();
-		if(string.IsNullOrEmpty(textAsset)){
+		text = text.Trim();
+		if(string.IsNullOrEmpty(text)){
 			return;
 		}
-		string[] split  = textAsset.Split(new char[]{'\n'});
+		string[] split  = text.Split(new char[]{'\n'});
 
 		int startIndex = 0;
 		//the first line is whether the game is completed
@@ -148,21 +148,21 @@ public class GameRecord{
 			startIndex = 1;
 		}
 		for (int index = startIndex; index < split.Length; index ++) {
-			string currentWord = split [index];
+			string line = split [index];
 
-			string[] inputInArray = currentWord.Split (new char[]{ ',' });
-			if (inputInArray.Length != 3) {
+			string[] fields = line.Split (new char[]{ ',' });
+			if (fields.Length != 3) {
 				break;
 			}
 
 			Step step = new Step ();
 			step.from = new Point2 ();
 
-			step.from.x = int.Parse (inputInArray [0]);
-			step.from.y = int.Parse (inputInArray [1]);
+			step.from.x = int.Parse (fields [0]);
+			step.from.y = int.Parse (fields [1]);
 
 
-			step.dir = (Direction)int.Parse (inputInArray [2]);
+			step.dir = (Direction)int.Parse (fields [2]);
 
 			_steps.Add (step);
 		}

@@ -155,8 +155,8 @@ public class LevelBox:MonoBehaviour{
 		} 
 
 		int firstLevel = _levels[0].level; 
-		float _height = scroll.content.rect.height; 
-		float itemHeight = _height/_levels.Count;
+		float contentHeight = scroll.content.rect.height; 
+		float itemHeight = contentHeight/_levels.Count;
 
 		float viewH = scroll.viewport.rect.height;
 		float offset = scroll.content.anchorMax.y * scroll.viewport.rect.height + scroll.content.offsetMax.y;

@@ -655,10 +655,10 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
 
         // Only the overlap between the old and new ranges can hold views needing a refresh; the
         // rest is recycled or newly requested below.
-        int i2 = Mathf.Max(_renderDataStartIndex, renderStartIndex);
+        int dataIndex = Mathf.Max(_renderDataStartIndex, renderStartIndex);
         int to = Mathf.Min(_renderDataEndIndex, renderEndIndex);
 
-        while (i2 <= to)
+        while (dataIndex <= to)
         {
             // With no previous data there is nothing to compare, so existing views are kept.
             if (_oldDatas == null || _oldDatas.Count <= 0)
@@ -668,21 +668,21 @@ public abstract class UIHorizontalOrVerticalDynamicList : MonoBehaviour
 
             // Indexes the old list with the new index, so this needs _oldDatas to have at least as
             // many entries as the overlap reaches.
-            object oldData = _oldDatas[i2];
-            object newData = _datas[i2];
-            if (_comparsion(oldData, newData) && (!_forceDirtyMap.Contains(i2)))
+            object oldData = _oldDatas[dataIndex];
+            object newData = _datas[dataIndex];
+            if (_comparsion(oldData, newData) && (!_forceDirtyMap.Contains(dataIndex)))
             {
-                i2++;
+                dataIndex++;
             }
             else
             {
-                _forceDirtyMap.Remove(i2);
+                _forceDirtyMap.Remove(dataIndex);
 
-                int renderIndex = i2 - _renderDataStartIndex;
+                int renderIndex = dataIndex - _renderDataStartIndex;
 
-                var index = RecycleItem(renderIndex);
-                RequestItem(i2, renderIndex, index);
-                i2++;
+                int siblingIndex = RecycleItem(renderIndex);
+                RequestItem(dataIndex, renderIndex, siblingIndex);
+                dataIndex++;
             }
         }
         // Clearing it ends the diff, so the next scroll-only update skips comparisons.
