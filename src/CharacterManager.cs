@@ -32,8 +32,9 @@ public class CharacterManager{
 				continue;
 			}
 			Point2 to = GameRecord.SimulateNextPosition(step);
+			Point2 offset = new Point2(to.x - step.from.x,to.y - step.from.y);
 			for(int k = 0;k < moved.cells.Count;k++){
-				moved.cells[k] += new Point2(to.x - step.from.x,to.y - step.from.y);
+				moved.cells[k] += offset;
 			}
 		}
 		return charas.Find(c=>c.cells.Contains(pos));
